@@ -1,0 +1,15 @@
+namespace Worker
+{
+    using System.ComponentModel;
+    using System.Configuration.Install;
+
+    [RunInstaller(true)]
+    public partial class ProjectInstaller : Installer
+    {
+        public ProjectInstaller()
+            : base()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
