@@ -1,0 +1,12 @@
+namespace Worker
+{
+    using System.ServiceProcess;
+
+    internal static class Program
+    {
+        private static void Main()
+        {
+            ServiceBase.Run(new WorkerService());
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Worker
+{
+    public enum ScenarioTaskState
+    {
+        Scheduled,
+        InProgress,
+        Completed,
+        Faulted
+    }
+}
