@@ -159,7 +159,7 @@ namespace Worker
                         try {
                             isSaving = true;
 
-                            IProgress<int> progress = new Progress<int>(p => {
+                            IProgress<int> progress = new SynchronousProgress(p => {
                                 Progress = p;
                             });
                             Action checkCancellation = () =>
@@ -380,6 +380,25 @@ namespace Worker
 
             public void Dispose()
             {
+            }
+        }
+
+        /// <summary>
+        /// Sets the progress on the saving thread. Progress&lt;T&gt; posts each report to the thread
+        /// pool, where a late report overwrote the final 100 or 101 and left the task pending.
+        /// </summary>
+        private class SynchronousProgress : IProgress<int>
+        {
+            private readonly Action<int> report;
+
+            public SynchronousProgress(Action<int> report)
+            {
+                this.report = report;
+            }
+
+            public void Report(int value)
+            {
+                report(value);
             }
         }
     }

@@ -45,6 +45,7 @@ namespace WorkerGUI.Dialogs
 			this.Controls.Add(buttonPanel);
 			this.AcceptButton = buttonOk;
 			this.CancelButton = buttonOk;
+			this.ActiveControl = buttonOk;
 		}
 
 		public static DialogResult ShowDialog(string text, string message, string title, Bitmap icon, int width, int height, IWin32Window owner)
