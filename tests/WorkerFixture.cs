@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -15,30 +16,31 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Starts WorkerService as the service host does, on port 18500, and a content server on
-    /// 127.0.0.2:18600, an address the worker does not count as its own.
+    /// Starts WorkerService as the service host does, on port 18500, and content-server.sh, whose
+    /// address is not on the worker's host.
     /// </summary>
     public class WorkerFixture : IDisposable
     {
         public const string WorkerUrl = "http://127.0.0.1:18500/";
-        public const string SourceUrl = "http://127.0.0.2:18600/";
+        public const string SourceUrl = "http://10.231.0.2:18600/";
 
-        public readonly Dictionary<string, byte[]> Sources = new Dictionary<string, byte[]>();
         private readonly WorkerService service = new WorkerService();
-        private readonly HttpListener sourceServer = new HttpListener();
+        private readonly Process sourceServer;
 
         public WorkerFixture()
         {
-            using (var image = new Bitmap(40, 30))
-            using (var buffer = new MemoryStream()) {
-                image.Save(buffer, ImageFormat.Png);
-                Sources["image.png"] = buffer.ToArray();
+            string sources = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            using (var image = new Bitmap(40, 30)) {
+                image.Save(Path.Combine(sources, "image.png"), ImageFormat.Png);
             }
-            Sources["notes.txt"] = Encoding.UTF8.GetBytes("notes");
+            File.WriteAllText(Path.Combine(sources, "notes.txt"), "notes");
 
-            sourceServer.Prefixes.Add(SourceUrl);
-            sourceServer.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            sourceServer = Process.Start(new ProcessStartInfo("bash", "content-server.sh " + sources) {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            });
+            Assert.Equal("ready", sourceServer.StandardOutput.ReadLine());
 
             WriteServiceConfig(new WorkerConfiguration { Urls = new List<string> { "http://+:18500/" } });
             Invoke("OnStart", new object[] { new string[0] });
@@ -89,34 +91,13 @@ namespace Tests
         public void Dispose()
         {
             Invoke("OnStop", new object[0]);
-            sourceServer.Close();
+            sourceServer.Kill();
+            sourceServer.Dispose();
         }
 
         private void Invoke(string method, object[] args)
         {
             typeof(WorkerService).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, args);
-        }
-
-        private void Serve()
-        {
-            while (sourceServer.IsListening) {
-                HttpListenerContext context;
-                try {
-                    context = sourceServer.GetContext();
-                }
-                catch (HttpListenerException) {
-                    return;
-                }
-                string name = context.Request.Url.Segments[context.Request.Url.Segments.Length - 1];
-                if (context.Request.Url.AbsolutePath.StartsWith("/slow/")) {
-                    Thread.Sleep(1500);
-                }
-                byte[] content;
-                context.Response.StatusCode = Sources.TryGetValue(name, out content) ? 200 : 404;
-                content = content ?? new byte[0];
-                context.Response.OutputStream.Write(content, 0, content.Length);
-                context.Response.Close();
-            }
         }
     }
 

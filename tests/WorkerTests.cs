@@ -97,13 +97,23 @@ namespace Tests
         public void SetupSourcesSkipsContentAlreadyInThePackage()
         {
             var inPackage = new ScenarioItem { Url = "http://localhost/C:/data/pkg.zip/a.jpg" };
-            var remote = new ScenarioItem { Url = "http://127.0.0.2:1/content/b%20c.jpg" };
-            var root = new ScenarioRoot { Scenario = new List<ScenarioItem> { inPackage, remote } };
+            var loopback = new ScenarioItem { Url = "http://127.0.0.1/C:/data/pkg.zip/d.jpg" };
+            var remote = new ScenarioItem { Url = WorkerFixture.SourceUrl + "content/b%20c.jpg" };
+            var root = new ScenarioRoot { Scenario = new List<ScenarioItem> { inPackage, loopback, remote } };
 
             Assert.Equal(new[] { remote }, root.SetupSources(@"c:\DATA\pkg.zip"));
-            Assert.Equal(new[] { inPackage, remote }, root.SetupSources(""));
+            Assert.Equal(new[] { inPackage, loopback, remote }, root.SetupSources(""));
             Assert.Equal("a.jpg", inPackage.Name);
-            Assert.Equal(new[] { "a.jpg", "b c.jpg" }, root.GetScenarioContentFiles());
+            Assert.Equal(new[] { "a.jpg", "d.jpg", "b c.jpg" }, root.GetScenarioContentFiles());
+        }
+
+        [Fact]
+        public void UrlPrefixWithoutPortTakesTheDefaultPort()
+        {
+            var uri = (Uri)typeof(WorkerService).Assembly.GetType("Worker.Utils").GetMethod("UrlPrefixToUri").Invoke(null, new object[] { "https://*/api/" });
+
+            Assert.Equal(443, uri.Port);
+            Assert.Equal("/api", uri.AbsolutePath);
         }
 
         [Fact]

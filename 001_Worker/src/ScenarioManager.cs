@@ -43,33 +43,37 @@ namespace Worker
 
             if (scenarioTasks.Count > 42) {
 				ScenarioTask oldTask;
-				string firstKey = scenarioTasks.Keys.FirstOrDefault();
-				if (scenarioTasks.TryRemove(firstKey, out oldTask) && oldTask != null) {
+				// Only a finished task is evicted, so progress and cancel still find a running one.
+				string firstKey = scenarioTasks.Where(t => t.Value.Progress >= 100).Select(t => t.Key).FirstOrDefault();
+				if (firstKey != null && scenarioTasks.TryRemove(firstKey, out oldTask) && oldTask != null) {
 					oldTask.Dispose();
 					oldTask = null;
 				}
             }
 
-            ScenarioTask existingTask;
-            if (scenarioTasks.TryGetValue(path, out existingTask)) {
-                result = existingTask.GetStatus();
-            }
+            // Two saves of one package must not both find no running task and start two.
+            lock (scenarioTasks) {
+                ScenarioTask existingTask;
+                if (scenarioTasks.TryGetValue(path, out existingTask)) {
+                    result = existingTask.GetStatus();
+                }
 
-            if (result == null || result.State == ScenarioTaskState.Completed || result.State == ScenarioTaskState.Faulted) {
-                var task = new ScenarioTask(scenario, this);
-                scenarioTasks[path] = task;
-                result = task.GetStatus();
+                if (result == null || result.State == ScenarioTaskState.Completed || result.State == ScenarioTaskState.Faulted) {
+                    var task = new ScenarioTask(scenario, this);
+                    scenarioTasks[path] = task;
+                    result = task.GetStatus();
 
-                task.Save(saveAsMode)
-                    .ContinueWith(t => {
-                    	Exception taskException = t.Exception;
-                    	if (taskException != null) {
-                    		Exception innerException = taskException.InnerException;
-                    		if (innerException != null) {
-								logger.Error(innerException);
-                    		}
-                    	}
-                    });
+                    task.Save(saveAsMode)
+                        .ContinueWith(t => {
+                        	Exception taskException = t.Exception;
+                        	if (taskException != null) {
+                        		Exception innerException = taskException.InnerException;
+                        		if (innerException != null) {
+									logger.Error(innerException);
+                        		}
+                        	}
+                        });
+                }
             }
 
             return result;

@@ -51,7 +51,7 @@ namespace Worker
                     }
                     int colon = urlPrefix.LastIndexOf(':');
                     int portStartIndex;
-                    if (colon > 0) {
+                    if (colon > delimiter) {
                         host = urlPrefix.Substring(delimiter, colon - delimiter);
                         portStartIndex = urlPrefix.IndexOf('/', colon, length - colon);
                         port = int.Parse(urlPrefix.Substring(colon + 1, (portStartIndex - colon) - 1), System.Globalization.CultureInfo.InvariantCulture);
@@ -340,7 +340,7 @@ namespace Worker
                         ret = OperationSystemVersion.Windows95;
                         break;
                     case 10:
-                        if (osVersion.Revision.ToString() == "2222A") {
+                        if (osVersion.Build == 2222) {
                             ret = OperationSystemVersion.Windows98SE;
                         }
                         else {
@@ -409,7 +409,7 @@ namespace Worker
             try {
                 IPAddress ip;
                 if (IPAddress.TryParse(host, out ip)) {
-                    isLocal = LocalIpAdresses.Contains(ip);
+                    isLocal = IPAddress.IsLoopback(ip) || LocalIpAdresses.Contains(ip);
                 }
                 // host is domain name
                 else {
@@ -467,8 +467,12 @@ namespace Worker
 
             var acl = Directory.GetAccessControl(structure);
             var rules = acl.GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier));
+            var identity = System.Security.Principal.WindowsIdentity.GetCurrent();
 
             foreach (System.Security.AccessControl.FileSystemAccessRule rule in rules) {
+                if (!rule.IdentityReference.Equals(identity.User) && !identity.Groups.Contains(rule.IdentityReference)) {
+                    continue;
+                }
                 if ((System.Security.AccessControl.FileSystemRights.Write & rule.FileSystemRights) == System.Security.AccessControl.FileSystemRights.Write) {
                     
                     if (rule.AccessControlType == System.Security.AccessControl.AccessControlType.Allow) {
