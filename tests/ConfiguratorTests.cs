@@ -82,6 +82,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportRefusesAFileThatIsNoConfiguration()
+        {
+            string empty = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
+            string broken = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(empty, "");
+            File.WriteAllText(broken, "not json");
+            WorkerFixture.WriteServiceConfig(Config("http://+:9100/"));
+
+            using (var driver = new DialogDriver(Answer(DialogResult.OK), ChooseFile(empty), Answer(DialogResult.OK), ChooseFile(broken)))
+            using (var form = Open()) {
+                Get<ToolStripMenuItem>(form, "toolStripMenuItemLoad").PerformClick();
+                Get<ToolStripMenuItem>(form, "toolStripMenuItemLoad").PerformClick();
+
+                Assert.Contains("Invalid configuration file format!", driver.Seen[2]);
+                Assert.Contains("Unexpected character", driver.Seen[4]);
+                Assert.Equal(new[] { "http://+:9100/" }, Get<ServiceConfigModel>(form, "configModel").Urls);
+            }
+        }
+
+        [Fact]
         public void TestConnectionReportsTheRunningWorker()
         {
             WorkerFixture.WriteServiceConfig(Config("http://+:18500/"));

@@ -769,10 +769,20 @@ namespace WorkerGUI
 
 			if(dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				var c = WorkerConfigurationManager.LoadConfiguration(dialog.FileName);
-				this.configModel.Load(c);
-				this.propertyGrid.Refresh();
-				MessageBox.Show("Configuration imported...");
+				try
+				{
+					var c = WorkerConfigurationManager.LoadConfiguration(dialog.FileName);
+					if(c == null)
+						throw new InvalidOperationException("Invalid configuration file format!");
+
+					this.configModel.Load(c);
+					this.propertyGrid.Refresh();
+					MessageBox.Show("Configuration imported...");
+				}
+				catch(Exception er)
+				{
+					System.Windows.Forms.MessageBox.Show(er.Message);
+				}
 			}
 		}
 
@@ -882,13 +892,14 @@ namespace WorkerGUI
 				RedirectStandardOutput = true,
 				StandardOutputEncoding = Encoding.GetEncoding(oemCp)
 			};
-			var p = Process.Start(si);
+			using(var p = Process.Start(si))
+			{
+				// Reads until netsh closes its output, so this completes only when the tool has
+				// finished writing.
+				var output = await p.StandardOutput.ReadToEndAsync();
 
-			// Reads until netsh closes its output, so this completes only when the tool has
-			// finished writing.
-			var output = await p.StandardOutput.ReadToEndAsync();
-			
-			return new Tuple<string, string>($"{si.FileName} {si.Arguments}", output);
+				return new Tuple<string, string>($"{si.FileName} {si.Arguments}", output);
+			}
 		}
 
 		/// <summary>
