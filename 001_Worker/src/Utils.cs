@@ -50,18 +50,18 @@ namespace Worker
                         throw new ArgumentException("No host specified.");
                     }
                     int colon = urlPrefix.LastIndexOf(':');
-                    int portStartIndex;
+                    int pathStartIndex;
                     if (colon > delimiter) {
                         host = urlPrefix.Substring(delimiter, colon - delimiter);
-                        portStartIndex = urlPrefix.IndexOf('/', colon, length - colon);
-                        port = int.Parse(urlPrefix.Substring(colon + 1, (portStartIndex - colon) - 1), System.Globalization.CultureInfo.InvariantCulture);
+                        pathStartIndex = urlPrefix.IndexOf('/', colon, length - colon);
+                        port = int.Parse(urlPrefix.Substring(colon + 1, (pathStartIndex - colon) - 1), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else {
-                        portStartIndex = urlPrefix.IndexOf('/', delimiter, length - delimiter);
-                        host = urlPrefix.Substring(delimiter, portStartIndex - delimiter);
+                        pathStartIndex = urlPrefix.IndexOf('/', delimiter, length - delimiter);
+                        host = urlPrefix.Substring(delimiter, pathStartIndex - delimiter);
                         port = defaultPort;
                     }
-                    path = urlPrefix.Substring(portStartIndex);
+                    path = urlPrefix.Substring(pathStartIndex);
 
                     if (path.Length != 1) {
                         path = path.Substring(0, path.Length - 1);
@@ -131,15 +131,13 @@ namespace Worker
         public static string UrlToFilepath(Uri url)
         {
             string ret = url.LocalPath.TrimStart('/').Replace('/', '\\');
-            string prefix = string.Empty;
 
-            int colonIndex = ret.IndexOf(':');
-            if (colonIndex >= 0) {
+            int index = ret.IndexOf(':');
+            if (index >= 0) {
                 // Colons are valid only on drive roots.
                 // http://msdn.microsoft.com/en-us/library/windows/desktop/aa365247(v=vs.85).aspx#fully_qualified_vs._relative_paths
-                ret = ret.Remove(colonIndex, 1);
+                ret = ret.Remove(index, 1);
             }
-            ret = prefix + ret;
             if (string.IsNullOrEmpty(ret)) {
                 return ret;
             }
@@ -149,16 +147,16 @@ namespace Worker
                 ret += HttpUtility.UrlDecode(fragment);
             }
 
-            colonIndex = ret.IndexOf('?');
+            index = ret.IndexOf('?');
 
-            if (colonIndex > 0) {
-                ret = ret.Substring(0, colonIndex);
+            if (index > 0) {
+                ret = ret.Substring(0, index);
             }
             
             if (ret.Length > 0) {
-                colonIndex = ret.IndexOf('\\');
-                if (colonIndex >= 0) {
-                    ret = ret.Substring(0, colonIndex) + ":" + ret.Substring(colonIndex);
+                index = ret.IndexOf('\\');
+                if (index >= 0) {
+                    ret = ret.Substring(0, index) + ":" + ret.Substring(index);
                 }
             }
             
@@ -183,8 +181,7 @@ namespace Worker
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
             using (TextReader textReader = new StreamReader(fileName)) {
-                T scenario = (T)xmlSerializer.Deserialize(textReader);
-                return scenario;
+                return (T)xmlSerializer.Deserialize(textReader);
             }
         }
 
@@ -193,8 +190,7 @@ namespace Worker
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
             using (TextReader textReader = new StringReader(toDeserialize)) {
-                T scenario = (T)xmlSerializer.Deserialize(textReader);
-                return scenario;
+                return (T)xmlSerializer.Deserialize(textReader);
             }
         }
 
@@ -461,11 +457,11 @@ namespace Worker
                 return false;
             }
 
-            string structure = fileinfo.Directory.ToString();
-            bool readable = false;
-            bool writable = false;
+            string directory = fileinfo.Directory.ToString();
+            bool writeAllowed = false;
+            bool writeDenied = false;
 
-            var acl = Directory.GetAccessControl(structure);
+            var acl = Directory.GetAccessControl(directory);
             var rules = acl.GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier));
             var identity = System.Security.Principal.WindowsIdentity.GetCurrent();
 
@@ -476,16 +472,16 @@ namespace Worker
                 if ((System.Security.AccessControl.FileSystemRights.Write & rule.FileSystemRights) == System.Security.AccessControl.FileSystemRights.Write) {
                     
                     if (rule.AccessControlType == System.Security.AccessControl.AccessControlType.Allow) {
-                        readable = true;
+                        writeAllowed = true;
                     }
                     else if (rule.AccessControlType == System.Security.AccessControl.AccessControlType.Deny) {
-                        writable = true;
+                        writeDenied = true;
                         break;
                     }
                 }
             }
 
-            return readable && !writable;
+            return writeAllowed && !writeDenied;
         }
 
         public static IEnumerable<IPAddress> GetLocalIPv4AddressList()
