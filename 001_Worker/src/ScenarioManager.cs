@@ -47,7 +47,6 @@ namespace Worker
 				string firstKey = scenarioTasks.Where(t => t.Value.Progress >= 100).Select(t => t.Key).FirstOrDefault();
 				if (firstKey != null && scenarioTasks.TryRemove(firstKey, out oldTask) && oldTask != null) {
 					oldTask.Dispose();
-					oldTask = null;
 				}
             }
 
@@ -286,13 +285,10 @@ namespace Worker
                                     using (FileStream output = File.Create(tmpFilePath)) {
                                         byte[] buffer = new byte[8388608];
                                         int readed = 0;
-                                        long totalReaded = 0;
-                                        var contentLength = response.ContentLength;
 
                                         while ((readed = input.Read(buffer, 0, buffer.Length)) > 0) {
                                             checkCancellation();
                                             output.Write(buffer, 0, readed);
-                                            totalReaded += readed;
                                         }
                                     }
                                 }
@@ -304,7 +300,7 @@ namespace Worker
                         var preview = sess.GetFilePreviewBytes(tmpFilePath, false);
 
                         if (preview != null && preview.Length > 0) {
-                            var previewFileName = realName + "qqq";
+                            var previewFileName = realName + WorkerSession.PreviewSuffix;
                             File.WriteAllBytes(Path.Combine(target, previewFileName), preview);
                         }
 

@@ -13,7 +13,7 @@ namespace Worker
     /// </summary>
     public class WorkerSession
     {
-        private const string PreviewSuffix = "qqq";
+        internal const string PreviewSuffix = "qqq";
 
         public WorkerSession(string apiKey)
         {
@@ -65,7 +65,7 @@ namespace Worker
         }
 
         /// <summary>
-        /// The content file that a preview (named realName + "qqq") belongs to, or the name
+        /// The content file that a preview (named realName + PreviewSuffix) belongs to, or the name
         /// itself for any other file.
         /// </summary>
         public string GetPreviewRealFileName(string name)
