@@ -275,16 +275,16 @@ namespace WorkerGUI
 				UriBuilder url = new UriBuilder(binding.Schema, ipAddress.ToString(), binding.Port, "api/v1/about/info");
 				// The blocking request runs on a pool thread so the form keeps painting while
 				// BeginWait has it disabled.
-				var responseStr = await Task.Run(new Func<string>(() => 
+				var responseStr = await Task.Run(() => 
 				{
 					string responseBody = "";
 					var webRequest = (HttpWebRequest)HttpWebRequest.Create(url.Uri);
 					webRequest.Timeout = timeout;
 					webRequest.AutomaticDecompression = DecompressionMethods.GZip;
-					webRequest.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback((obj, certificate, chain, errors) =>
+					webRequest.ServerCertificateValidationCallback = (obj, certificate, chain, errors) =>
 					{
 						return true;
-					});
+					};
 					using(var response = (HttpWebResponse)webRequest.GetResponse())
 					{
 						using(var content = response.GetResponseStream())
@@ -297,7 +297,7 @@ namespace WorkerGUI
 					}
 
 					return responseBody;
-				}));
+				});
 				// A reply that is not XML throws here and is reported like a network error.
 				var respXml = XElement.Parse(responseStr);
 				IPEndPoint remoteEndPoint = new IPEndPoint(ipAddress, port);
@@ -324,7 +324,6 @@ namespace WorkerGUI
 		/// </summary>
 		void BeginWait()
 		{
-			var currCursor = this.Cursor;
 			this.Cursor = Cursors.WaitCursor;
 			this.tableLayoutPanel1.Enabled = false;
 			this.MenuStrip.Enabled = false;
@@ -641,7 +640,6 @@ namespace WorkerGUI
 				else if(wrkStatus == ServiceControllerStatus.Stopped
 					|| wrkStatus == ServiceControllerStatus.StopPending)
 				{
-					caption = wrkStatus.ToString();
 					if(wrkStatus == ServiceControllerStatus.Stopped)
 					{
 						caption = "Stopped";
@@ -942,7 +940,7 @@ namespace WorkerGUI
 
 						break;
 					}
-					catch(System.ServiceProcess.TimeoutException texc)
+					catch(System.ServiceProcess.TimeoutException)
 					{
 						if(desiredServiceStatus == ServiceControllerStatus.Stopped)
 						{
@@ -967,7 +965,7 @@ namespace WorkerGUI
 										}
 									}
 								}
-								catch(Exception ek)
+								catch(Exception)
 								{
 									continue;// ignore;
 								}
@@ -994,7 +992,7 @@ namespace WorkerGUI
 					}
 				}
 			}
-			catch(OperationCanceledException exc)
+			catch(OperationCanceledException)
 			{
 			}
 			catch(Exception er)
@@ -1078,12 +1076,11 @@ namespace WorkerGUI
 								if(service != null)
 								{
 									service.Dispose();
-									service = null;
 								}
 							}
 						});
 					}
-					catch(System.ServiceProcess.TimeoutException texc)
+					catch(System.ServiceProcess.TimeoutException)
 					{
 						if(desiredServiceStatus == ServiceControllerStatus.Stopped)
 						{
@@ -1104,7 +1101,7 @@ namespace WorkerGUI
 										}
 									}
 								}
-								catch(Exception ek)
+								catch(Exception)
 								{
 								}
 
@@ -1131,7 +1128,7 @@ namespace WorkerGUI
 					}
 				} while(retry);
 			}
-			catch(OperationCanceledException exc)
+			catch(OperationCanceledException)
 			{
 			}
 			catch(Exception er)
@@ -1171,7 +1168,7 @@ namespace WorkerGUI
 		}
 
 
-		void StopService(string serviceName)
+		void StartService(string serviceName)
 		{
 			using(var service = new ServiceController(serviceName))
 			{
