@@ -51,9 +51,7 @@ namespace Worker
             logConfig.AddRuleForAllLevels(new NLog.Targets.FileTarget("file") { FileName = Path.Combine(PathParameters.WorkerLogsPath, "Worker.log") });
             LogManager.Configuration = logConfig;
 
-            var config = File.Exists(PathParameters.WorkerConfigFile)
-                ? WorkerConfigurationManager.LoadConfiguration(PathParameters.WorkerConfigFile)
-                : WorkerConfiguration.GetDefault();
+            var config = WorkerConfigurationManager.LoadServiceConfiguration();
 
             listener = new HttpListener();
             foreach (var url in config.Urls) {

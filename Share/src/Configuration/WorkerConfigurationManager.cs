@@ -21,6 +21,16 @@ namespace Quavezo.Share.Configuration
         }
 
         /// <summary>
+        /// The configuration the service reads: its file, or the default while there is none.
+        /// </summary>
+        public static WorkerConfiguration LoadServiceConfiguration()
+        {
+            return File.Exists(PathParameters.WorkerConfigFile)
+                ? LoadConfiguration(PathParameters.WorkerConfigFile)
+                : WorkerConfiguration.GetDefault();
+        }
+
+        /// <summary>
         /// Writes to path, or to ConfigPath when path is null.
         /// </summary>
         public static void SaveConfiguration(WorkerConfiguration config, string path)

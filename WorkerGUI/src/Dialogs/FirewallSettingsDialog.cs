@@ -38,7 +38,7 @@ namespace WorkerGUI.Dialogs
 			var buttonRemove = new Button { Text = "Remove Rule", AutoSize = true };
 			var buttonAdd = new Button { Text = "Add Rule", AutoSize = true };
 			buttonRemove.Click += (s, e) => RunAndShowRule($"advfirewall firewall delete rule name=\"{RuleName}\"");
-			buttonAdd.Click += (s, e) => RunAndShowRule($"advfirewall firewall add rule name=\"{RuleName}\" dir=in action=allow protocol=TCP localport={GetRulePorts(LoadWorkerConfiguration().Urls)}");
+			buttonAdd.Click += (s, e) => RunAndShowRule($"advfirewall firewall add rule name=\"{RuleName}\" dir=in action=allow protocol=TCP localport={GetRulePorts(WorkerConfigurationManager.LoadServiceConfiguration().Urls)}");
 
 			var buttonPanel = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, FlowDirection = FlowDirection.RightToLeft };
 			buttonPanel.Controls.AddRange(new Control[] { buttonClose, buttonRemove, buttonAdd });
@@ -55,16 +55,6 @@ namespace WorkerGUI.Dialogs
 		internal static string GetRulePorts(IEnumerable<string> urls)
 		{
 			return string.Join(",", urls.Select(url => new HttpBinding(url).Port).Distinct());
-		}
-
-		/// <summary>
-		/// The configuration the service reads: its file, or the default while there is none.
-		/// </summary>
-		static WorkerConfiguration LoadWorkerConfiguration()
-		{
-			return File.Exists(PathParameters.WorkerConfigFile)
-				? WorkerConfigurationManager.LoadConfiguration(PathParameters.WorkerConfigFile)
-				: WorkerConfiguration.GetDefault();
 		}
 
 		/// <summary>
